@@ -20,6 +20,7 @@ namespace AlraVel {
         private string Prefix = string.Empty;
         private string Suffix = string.Empty;
         private string[] ReservedWords = new string[] { "STRING", "INT", "BOOL", "BOOLEAN", "CLASS" };
+        private string[] Keywords = new string[] { "abstract", "as", "base", "break", "byte", "case", "catch", "char", "checked", "const", "continue", "decimal", "default", "delegate", "do", "double", "else", "enum", "event", "explicit", "extern", "false", "finally", "fixed", "float", "for", "foreach", "goto", "if", "implicit", "in", "interface", "internal", "is", "lock", "long", "namespace", "new", "null", "object", "operator", "out", "override", "params", "private", "protected", "public", "readonly", "ref", "return", "sbyte", "sealed", "short", "sizeof", "stackalloc", "static", "struct", "switch", "this", "throw", "true", "try", "typeof", "uint", "ulong", "unchecked", "unsafe", "ushort", "using", "virtual", "void", "volatile", "while" };
         private string EspressoParentClass = string.Empty;
 
         /// <summary>
@@ -73,13 +74,13 @@ namespace AlraVel {
                 int i = 0;
                 foreach (string XmlIn in XmlsIn) {
                     string OutputFileCode = Path.GetTempFileName();
+                    OutputFileCodeFiles.Add(OutputFileCode);
                     sw = new StreamWriter(OutputFileCode, false);
                     // RootNodeNames must have at least as many entries as XmlsIn. Each input pairs
                     // with the name at the same index.
                     sw.Write(CreateCodeFromXml(XmlIn, RootNodeNames[i]));
                     sw.Close();
                     sw = null;
-                    OutputFileCodeFiles.Add(OutputFileCode);
                     i++;
                 }
 
@@ -91,8 +92,8 @@ namespace AlraVel {
                 if (sw != null)
                     sw.Close();
 
-                // Every temp file written so far is deleted even if a later input fails to
-                // generate.
+                // Every temp file created so far is deleted, including the one whose input failed
+                // to generate.
                 foreach (string OutputFileCode in OutputFileCodeFiles) {
                     File.Delete(OutputFileCode);
                 }
@@ -118,6 +119,7 @@ namespace AlraVel {
                 int i = 0;
                 foreach (string XmlIn in XmlsIn) {
                     string OutputFileCode = Path.GetTempFileName();
+                    OutputFileCodeFiles.Add(OutputFileCode);
                     sw = new StreamWriter(OutputFileCode, false);
 
                     // CreateCodeFromXml reads Prefix and Suffix from fields, so they are set per
@@ -137,7 +139,6 @@ namespace AlraVel {
                     sw.Close();
                     sw = null;
 
-                    OutputFileCodeFiles.Add(OutputFileCode);
                     i++;
                 }
 
@@ -177,9 +178,10 @@ namespace AlraVel {
                 ReturnString.AppendLine("using System.Runtime.Serialization;");
                 ReturnString.AppendLine();
                 // The namespace is {Prefix}{root name}{Suffix}Library, e.g. Prefix "A", root
-                // "Order" and Suffix "V2" give AOrderV2Library. The root name is used without
+                // "Order" and Suffix "V2" give AOrderV2Library. The root's local name is used,
+                // without its namespace and with hyphens made underscores, but otherwise without
                 // ValidateString.
-                ReturnString.AppendLine(string.Format("namespace {1}{0}{2}Library", xDoc.Root.Name, this.Prefix, this.Suffix));
+                ReturnString.AppendLine(string.Format("namespace {1}{0}{2}Library", xDoc.Root.Name.LocalName.Replace("-", "_"), this.Prefix, this.Suffix));
                 ReturnString.AppendLine("{");
 
                 // The de-duplication list is reset per document, so classes repeated across
@@ -220,7 +222,7 @@ namespace AlraVel {
                     ReturnString.AppendLine("using System.Xml.Linq;");
                     ReturnString.AppendLine("using System.Runtime.Serialization;");
                     ReturnString.AppendLine();
-                    ReturnString.AppendLine(string.Format("namespace {1}{0}{2}Library", xDoc.Root.Name, this.Prefix, this.Suffix));
+                    ReturnString.AppendLine(string.Format("namespace {1}{0}{2}Library", xDoc.Root.Name.LocalName.Replace("-", "_"), this.Prefix, this.Suffix));
                     ReturnString.AppendLine("{");
                 }
 
@@ -271,7 +273,7 @@ namespace AlraVel {
                 // and expanded into sample XML. Any other input is returned unchanged and used as
                 // the sample itself.
                 if (xDoc.Root.Name.Namespace != null && !string.IsNullOrEmpty(xDoc.Root.Name.Namespace.NamespaceName)) {
-                    if (xDoc.Root.GetPrefixOfNamespace(xDoc.Root.Name.Namespace).ToLower() == "xsd" || xDoc.Root.GetPrefixOfNamespace(xDoc.Root.Name.Namespace).ToLower() == "xs") {
+                    if (xDoc.Root.GetPrefixOfNamespace(xDoc.Root.Name.Namespace)?.ToLower() == "xsd" || xDoc.Root.GetPrefixOfNamespace(xDoc.Root.Name.Namespace)?.ToLower() == "xs") {
                         //build the xml out in an output string
                         XmlSampleGenerator generator = new XmlSampleGenerator(XmlSchema.Read(XmlReader.Create(new System.IO.StringReader(Schema), new XmlReaderSettings { DtdProcessing = DtdProcessing.Parse, XmlResolver = null }), new ValidationEventHandler(this.SchemaErrorHandler)), new XmlQualifiedName(FirstNodeName));
                         StringBuilder OutputString = new StringBuilder();
@@ -430,22 +432,24 @@ namespace AlraVel {
                 string InputString = string.Empty;
 
                 // Names in an http namespace keep only the local name. In any other namespace the
-                // namespace text is prefixed to the local name, e.g. namespace "ns" with local
-                // name "Id" gives "nsId". Names with no namespace just use the local name.
+                // namespace's letters and digits are prefixed to the local name, e.g. namespace
+                // "urn:ns" with local name "Id" gives "urnnsId". Names with no namespace just use
+                // the local name.
                 if (InputXName.NamespaceName.StartsWith("http://") || InputXName.NamespaceName.StartsWith("{http://")) {
                     InputString = InputXName.LocalName;
                 } else {
-                    InputString = InputXName.NamespaceName + InputXName.LocalName;
+                    InputString = new string(InputXName.NamespaceName.Where(char.IsLetterOrDigit).ToArray()) + InputXName.LocalName;
                 }
 
                 // The reserved-word check is case-insensitive and appends "Var", e.g. "class"
-                // becomes "classVar" and "String" becomes "StringVar".
-                if (ReservedWords.Contains(InputString.ToUpper()))
+                // becomes "classVar" and "String" becomes "StringVar". Any other C# keyword gets
+                // "Var" only as written, e.g. "event" becomes "eventVar" while "Event" stays.
+                if (ReservedWords.Contains(InputString.ToUpper()) || Keywords.Contains(InputString))
                     InputString += "Var";
 
                 // Dots are dropped and hyphens become underscores, e.g. "po.line-no" becomes
-                // "poline_no". The same text is also used as the element name in the generated
-                // Element("...") lookups.
+                // "poline_no". The generated Element("...") lookups and ToString use the
+                // element's real name instead.
                 if (InputString.Contains("."))
                     InputString = InputString.Replace(".", "");
 
@@ -595,8 +599,8 @@ namespace AlraVel {
                                 }
 
                                 //Write XElement Input Constructor
-                                AppendVariablesString4.AppendLine("if (currele.Attribute(\"" + ValidateString(xAtt.Name) + "\") != null)");
-                                AppendVariablesString4.AppendLine("Attribute" + ValidateString(xAtt.Name) + " = currele.Attribute(\"" + ValidateString(xAtt.Name) + "\").Value;");
+                                AppendVariablesString4.AppendLine("if (currele.Attribute(\"" + xAtt.Name + "\") != null)");
+                                AppendVariablesString4.AppendLine("Attribute" + ValidateString(xAtt.Name) + " = currele.Attribute(\"" + xAtt.Name + "\").Value;");
 
 
                                 //Write ToString() Function
@@ -604,9 +608,9 @@ namespace AlraVel {
                                     // FilterType is written through its Xml getter, which falls
                                     // back to "A" when the attribute is empty, so ToString always
                                     // emits FilterType with a value.
-                                    AttributeIteratorString += string.Format(" + \" {0}=\" + \"\\\"\" + Attribute{0}Xml + \"\\\"\"", ValidateString(xAtt.Name));
+                                    AttributeIteratorString += string.Format(" + \" {1}=\" + \"\\\"\" + System.Security.SecurityElement.Escape(Attribute{0}Xml) + \"\\\"\"", ValidateString(xAtt.Name), xAtt.Name.LocalName);
                                 } else {
-                                    AttributeIteratorString += string.Format(" + \" {0}=\" + \"\\\"\" + Attribute{0} + \"\\\"\"", ValidateString(xAtt.Name));
+                                    AttributeIteratorString += string.Format(" + \" {1}=\" + \"\\\"\" + System.Security.SecurityElement.Escape(Attribute{0}) + \"\\\"\"", ValidateString(xAtt.Name), xAtt.Name.LocalName);
                                 }
                             }
                         }
@@ -640,12 +644,12 @@ namespace AlraVel {
 
                                         string queryString = this.GetNodeQuery(xele);
                                         // GetNodeQuery always ends in .Element("Name"). Inserting
-                                        // "s" right after the last "Element" (7 characters) turns
+                                        // "s" right after the last ".Element" (8 characters) turns
                                         // that final step into .Elements(...) so every repeated
                                         // sibling is enumerated. For example,
                                         // .Element("Order").Element("Line") becomes
                                         // .Element("Order").Elements("Line").
-                                        queryString = queryString.Insert(queryString.LastIndexOf("Element") + 7, "s");
+                                        queryString = queryString.Insert(queryString.LastIndexOf(".Element(") + 8, "s");
 
                                         //Write to XML
                                         if (FirstConstructor) {
@@ -662,7 +666,7 @@ namespace AlraVel {
                                         //Write to XElement Constructor
                                         AppendVariablesString4.AppendLine("try");
                                         AppendVariablesString4.AppendLine("{");
-                                        AppendVariablesString4.AppendLine(string.Format("foreach (XElement ChildEle in currele.Elements(\"{0}\"))", this.ValidateString(xele.Name)));
+                                        AppendVariablesString4.AppendLine(string.Format("foreach (XElement ChildEle in currele.Elements(\"{0}\"))", xele.Name));
                                         AppendVariablesString4.AppendLine("{");
                                         AppendVariablesString4.AppendLine(string.Format("{0}List.Add(new {0}_Class(ChildEle));", ValidateString(xele.Name)));
                                         AppendVariablesString4.AppendLine("}");
@@ -699,7 +703,7 @@ namespace AlraVel {
                                         }
 
                                         //Write to XElements
-                                        AppendVariablesString4.AppendLine(string.Format("{0} = new {0}_Class(currele.Element(\"{1}\"));", this.ValidateString(xele.Name), this.ValidateString(xele.Name)));
+                                        AppendVariablesString4.AppendLine(string.Format("{0} = new {0}_Class(currele.Element(\"{1}\"));", this.ValidateString(xele.Name), xele.Name));
 
                                         //Write toString() Function
                                         ClassListIteratorString += string.Format("+ {0}.ToString() ", this.ValidateString(xele.Name));
@@ -723,7 +727,7 @@ namespace AlraVel {
                                     }
 
                                     //Write to XElements
-                                    AppendVariablesString4.AppendLine(string.Format("{0} = new {0}_Class(currele.Element(\"{1}\"));", this.ValidateString(xele.Name), this.ValidateString(xele.Name)));
+                                    AppendVariablesString4.AppendLine(string.Format("{0} = new {0}_Class(currele.Element(\"{1}\"));", this.ValidateString(xele.Name), xele.Name));
 
                                     //Write toString() Function
                                     ClassListIteratorString += string.Format("+ {0}.ToString() ", ValidateString(xele.Name));
@@ -748,7 +752,7 @@ namespace AlraVel {
 
                                         //Write to XML
                                         string queryString = this.GetNodeQuery(xele);
-                                        queryString = queryString.Insert(queryString.LastIndexOf("Element") + 7, "s");
+                                        queryString = queryString.Insert(queryString.LastIndexOf(".Element(") + 8, "s");
 
                                         if (FirstConstructor) {
                                             AppendVariablesString2.AppendLine("try");
@@ -766,7 +770,7 @@ namespace AlraVel {
                                         AppendVariablesString4.AppendLine("{");
                                         // Only direct children of currele with this exact name are
                                         // collected.
-                                        AppendVariablesString4.AppendLine(string.Format("foreach (XElement ChildEle in currele.Elements(\"" + ValidateString(xele.Name) + "\"))"));
+                                        AppendVariablesString4.AppendLine(string.Format("foreach (XElement ChildEle in currele.Elements(\"{0}\"))", xele.Name));
                                         AppendVariablesString4.AppendLine("{");
                                         AppendVariablesString4.AppendLine(string.Format("{0}List.Add(ChildEle.Value);", ValidateString(xele.Name)));
                                         AppendVariablesString4.AppendLine("}");
@@ -779,12 +783,12 @@ namespace AlraVel {
                                         AppendVariablesString5.AppendLine("{");
                                         AppendVariablesString5.AppendLine(string.Format("foreach (String lc in {0}List)", this.ValidateString(xele.Name)));
                                         AppendVariablesString5.AppendLine("{");
-                                        AppendVariablesString5.AppendLine(string.Format("{0}_ClassString += \"<{0}>\" + lc + \"</{0}>\";", this.ValidateString(xele.Name)));
+                                        AppendVariablesString5.AppendLine(string.Format("{0}_ClassString += \"<{1}>\" + System.Security.SecurityElement.Escape(lc) + \"</{1}>\";", this.ValidateString(xele.Name), xele.Name.LocalName));
                                         AppendVariablesString5.AppendLine("}");
                                         AppendVariablesString5.AppendLine("} catch (Exception)");
                                         AppendVariablesString5.AppendLine("{}");
                                         AppendVariablesString5.AppendLine("{}");
-                                        ClassListIteratorString += string.Format("+ \"<{0}>\" + {0}_ClassString + \"</{0}>\" ", ValidateString(xele.Name));
+                                        ClassListIteratorString += string.Format("+ {0}_ClassString ", ValidateString(xele.Name));
                                     } else {
                                         ClassInfo.AppendLine(string.Format("public String {0} ", this.ValidateString(xele.Name)) + "{get; set;}");
 
@@ -795,7 +799,7 @@ namespace AlraVel {
                                         // The CDATA terminator is emitted as two adjacent
                                         // literals, "]" and "]>", which yield "]]>" at run time.
                                         // An empty value yields "" so no empty element is written.
-                                        ClassInfo.AppendLine(string.Format("return \"<{0}><![CDATA[\" + {0} + \"]\" + \"]></{0}>\";", ValidateString(xele.Name)));
+                                        ClassInfo.AppendLine(string.Format("return \"<{1}><![CDATA[\" + {0} + \"]\" + \"]></{1}>\";", ValidateString(xele.Name), xele.Name.LocalName));
                                         ClassInfo.AppendLine("return \"\";");
                                         ClassInfo.AppendLine("}");
                                         ClassInfo.AppendLine("}");
@@ -811,8 +815,8 @@ namespace AlraVel {
                                         }
 
                                         //Write to XElements
-                                        AppendVariablesString4.AppendLine("if (currele.Element(\"" + this.ValidateString(xele.Name) + "\") != null)");
-                                        AppendVariablesString4.AppendLine(ValidateString(xele.Name) + " = currele.Element(\"" + this.ValidateString(xele.Name) + "\").Value;");
+                                        AppendVariablesString4.AppendLine("if (currele.Element(\"" + xele.Name + "\") != null)");
+                                        AppendVariablesString4.AppendLine(ValidateString(xele.Name) + " = currele.Element(\"" + xele.Name + "\").Value;");
 
                                         //To String 
                                         ClassListIteratorString += string.Format("+ {0}Xml ", this.ValidateString(xele.Name));
@@ -831,16 +835,16 @@ namespace AlraVel {
                     // fragments between the tags. For example, with one attribute Id="7" and one
                     // simple child Name "x", the result is <Item
                     // Id="7"><Name><![CDATA[x]]></Name></Item>.
-                    AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {2} + \">\" {1} + \"</{0}>\";", element.Name, ClassListIteratorString, AttributeIteratorString));
+                    AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {2} + \">\" {1} + \"</{0}>\";", element.Name.LocalName, ClassListIteratorString, AttributeIteratorString));
                     AppendVariablesString5.AppendLine(string.Format("else"));
                     if (!string.IsNullOrEmpty(AttributeIteratorString)) {
-                        AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {1} + \"></{0}>\";", element.Name, AttributeIteratorString));
+                        AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {1} + \"></{0}>\";", element.Name.LocalName, AttributeIteratorString));
                     } else {
                         AppendVariablesString5.AppendLine("return \"\";");
                     }
                     // If building the text throws, the generated ToString still returns an element
                     // carrying only the attributes.
-                    AppendVariablesString5.AppendLine("} catch (Exception) { " + string.Format("return \"<{0} \" {1} + \"></{0}>\"", element.Name, AttributeIteratorString) + ";}");
+                    AppendVariablesString5.AppendLine("} catch (Exception) { " + string.Format("return \"<{0} \" {1} + \"></{0}>\"", element.Name.LocalName, AttributeIteratorString) + ";}");
                     AppendVariablesString5.AppendLine("}");
 
                     AppendVariablesString2.AppendLine("} catch (Exception)");
@@ -1001,15 +1005,15 @@ namespace AlraVel {
                                 }
 
                                 //Write XElement Input Constructor
-                                AppendVariablesString4.AppendLine("if (currele.Attribute(\"" + ValidateString(xAtt.Name) + "\") != null)");
-                                AppendVariablesString4.AppendLine("Attribute" + ValidateString(xAtt.Name) + " = currele.Attribute(\"" + ValidateString(xAtt.Name) + "\").Value;");
+                                AppendVariablesString4.AppendLine("if (currele.Attribute(\"" + xAtt.Name + "\") != null)");
+                                AppendVariablesString4.AppendLine("Attribute" + ValidateString(xAtt.Name) + " = currele.Attribute(\"" + xAtt.Name + "\").Value;");
 
 
                                 //Write ToString() Function
                                 if (xAtt.Name == "FilterType") {
-                                    AttributeIteratorString += string.Format(" + \" {0}=\" + \"\\\"\" + Attribute{0}Xml + \"\\\"\"", ValidateString(xAtt.Name));
+                                    AttributeIteratorString += string.Format(" + \" {1}=\" + \"\\\"\" + System.Security.SecurityElement.Escape(Attribute{0}Xml) + \"\\\"\"", ValidateString(xAtt.Name), xAtt.Name.LocalName);
                                 } else {
-                                    AttributeIteratorString += string.Format(" + \" {0}=\" + \"\\\"\" + Attribute{0} + \"\\\"\"", ValidateString(xAtt.Name));
+                                    AttributeIteratorString += string.Format(" + \" {1}=\" + \"\\\"\" + System.Security.SecurityElement.Escape(Attribute{0}) + \"\\\"\"", ValidateString(xAtt.Name), xAtt.Name.LocalName);
                                 }
                             }
                         }
@@ -1041,7 +1045,7 @@ namespace AlraVel {
                                             AppendVariablesString4.AppendLine(string.Format("{0}List = new List<{0}_Class>();", ValidateClassNameString(xele.Name)));
 
                                             string queryString = this.GetNodeQuery(xele);
-                                            queryString = queryString.Insert(queryString.LastIndexOf("Element") + 7, "s");
+                                            queryString = queryString.Insert(queryString.LastIndexOf(".Element(") + 8, "s");
 
                                             //Write to XML
                                             if (FirstConstructor) {
@@ -1058,7 +1062,7 @@ namespace AlraVel {
                                             //Write to XElement Constructor
                                             AppendVariablesString4.AppendLine("try");
                                             AppendVariablesString4.AppendLine("{");
-                                            AppendVariablesString4.AppendLine(string.Format("foreach (XElement ChildEle in currele.Elements(\"{0}\"))", this.ValidateString(xele.Name)));
+                                            AppendVariablesString4.AppendLine(string.Format("foreach (XElement ChildEle in currele.Elements(\"{0}\"))", xele.Name));
                                             AppendVariablesString4.AppendLine("{");
                                             AppendVariablesString4.AppendLine(string.Format("{0}List.Add(new {0}_Class(ChildEle));", ValidateClassNameString(xele.Name)));
                                             AppendVariablesString4.AppendLine("}");
@@ -1088,7 +1092,7 @@ namespace AlraVel {
                                             }
 
                                             //Write to XElements
-                                            AppendVariablesString4.AppendLine(string.Format("{0} = new {0}_Class(currele.Element(\"{1}\"));", this.ValidateClassNameString(xele.Name), this.ValidateClassNameString(xele.Name)));
+                                            AppendVariablesString4.AppendLine(string.Format("{0} = new {0}_Class(currele.Element(\"{1}\"));", this.ValidateClassNameString(xele.Name), xele.Name));
 
                                             //Write toString() Function
                                             ClassListIteratorString += string.Format("+ {0}.ToString() ", this.ValidateClassNameString(xele.Name));
@@ -1114,7 +1118,7 @@ namespace AlraVel {
                                         }
 
                                         //Write to XElements
-                                        AppendVariablesString4.AppendLine(string.Format("{0} = new {0}_Class(currele.Element(\"{1}\"));", this.ValidateClassNameString(xele.Name), this.ValidateClassNameString(xele.Name)));
+                                        AppendVariablesString4.AppendLine(string.Format("{0} = new {0}_Class(currele.Element(\"{1}\"));", this.ValidateClassNameString(xele.Name), xele.Name));
 
                                         //Write toString() Function
                                         ClassListIteratorString += string.Format("+ {0}.ToString() ", ValidateClassNameString(xele.Name));
@@ -1143,7 +1147,7 @@ namespace AlraVel {
 
                                         //Write to XML
                                         string queryString = this.GetNodeQuery(xele);
-                                        queryString = queryString.Insert(queryString.LastIndexOf("Element") + 7, "s");
+                                        queryString = queryString.Insert(queryString.LastIndexOf(".Element(") + 8, "s");
 
                                         if (FirstConstructor) {
                                             AppendVariablesString2.AppendLine("try");
@@ -1159,7 +1163,7 @@ namespace AlraVel {
                                         //Write to XElement Constructor
                                         AppendVariablesString4.AppendLine("try");
                                         AppendVariablesString4.AppendLine("{");
-                                        AppendVariablesString4.AppendLine(string.Format("foreach (XElement ChildEle in currele.Elements(\"" + ValidateString(xele.Name) + "\"))"));
+                                        AppendVariablesString4.AppendLine(string.Format("foreach (XElement ChildEle in currele.Elements(\"{0}\"))", xele.Name));
                                         AppendVariablesString4.AppendLine("{");
                                         AppendVariablesString4.AppendLine(string.Format("{0}List.Add(ChildEle.Value);", ValidateString(xele.Name)));
                                         AppendVariablesString4.AppendLine("}");
@@ -1172,12 +1176,12 @@ namespace AlraVel {
                                         AppendVariablesString5.AppendLine("{");
                                         AppendVariablesString5.AppendLine(string.Format("foreach (String lc in {0}List)", this.ValidateString(xele.Name)));
                                         AppendVariablesString5.AppendLine("{");
-                                        AppendVariablesString5.AppendLine(string.Format("{0}_ClassString += \"<{0}>\" + lc + \"</{0}>\";", this.ValidateString(xele.Name)));
+                                        AppendVariablesString5.AppendLine(string.Format("{0}_ClassString += \"<{1}>\" + System.Security.SecurityElement.Escape(lc) + \"</{1}>\";", this.ValidateString(xele.Name), xele.Name.LocalName));
                                         AppendVariablesString5.AppendLine("}");
                                         AppendVariablesString5.AppendLine("} catch (Exception)");
                                         AppendVariablesString5.AppendLine("{}");
                                         AppendVariablesString5.AppendLine("{}");
-                                        ClassListIteratorString += string.Format("+ \"<{0}>\" + {0}_ClassString + \"</{0}>\" ", ValidateString(xele.Name));
+                                        ClassListIteratorString += string.Format("+ {0}_ClassString ", ValidateString(xele.Name));
                                     } else {
                                         if (EspressoMode) {
                                             ClassInfo.AppendLine("");
@@ -1196,16 +1200,16 @@ namespace AlraVel {
                                         // schema declares.
                                         ClassInfo.AppendLine(string.Format("public String {0} ", this.ValidateString(xele.Name)) + "{get; set;}");
 
-                                        // Without IncludeSerialization there is no Xml getter and
-                                        // simple values are left out of ClassListIteratorString.
-                                        // The whole ToString override is also left out (see
-                                        // below).
-                                        if (IncludeSerialization) {
+                                        // In Espresso mode without IncludeSerialization there is
+                                        // no Xml getter and simple values are left out of
+                                        // ClassListIteratorString. The whole ToString override is
+                                        // also left out (see below).
+                                        if (IncludeSerialization || !EspressoMode) {
                                             ClassInfo.AppendLine(string.Format("private String {0}Xml", this.ValidateString(xele.Name)));
                                             ClassInfo.AppendLine("{");
                                             ClassInfo.AppendLine("get {");
                                             ClassInfo.AppendLine(string.Format("if (!String.IsNullOrEmpty({0}))", ValidateString(xele.Name)));
-                                            ClassInfo.AppendLine(string.Format("return \"<{0}><![CDATA[\" + {0} + \"]\" + \"]></{0}>\";", ValidateString(xele.Name)));
+                                            ClassInfo.AppendLine(string.Format("return \"<{1}><![CDATA[\" + {0} + \"]\" + \"]></{1}>\";", ValidateString(xele.Name), xele.Name.LocalName));
                                             ClassInfo.AppendLine("return \"\";");
                                             ClassInfo.AppendLine("}");
                                             ClassInfo.AppendLine("}");
@@ -1220,11 +1224,11 @@ namespace AlraVel {
                                         }
 
                                         //Write to XElements
-                                        AppendVariablesString4.AppendLine("if (currele.Element(\"" + this.ValidateString(xele.Name) + "\") != null)");
-                                        AppendVariablesString4.AppendLine(ValidateString(xele.Name) + " = currele.Element(\"" + this.ValidateString(xele.Name) + "\").Value;");
+                                        AppendVariablesString4.AppendLine("if (currele.Element(\"" + xele.Name + "\") != null)");
+                                        AppendVariablesString4.AppendLine(ValidateString(xele.Name) + " = currele.Element(\"" + xele.Name + "\").Value;");
 
                                         //To String 
-                                        if (IncludeSerialization) {
+                                        if (IncludeSerialization || !EspressoMode) {
                                             ClassListIteratorString += string.Format("+ {0}Xml ", this.ValidateString(xele.Name));
                                         }
                                     }
@@ -1234,14 +1238,14 @@ namespace AlraVel {
                     }
 
                     AppendVariablesString5.AppendLine(string.Format("if (!String.IsNullOrEmpty(\"\" {0}))", ClassListIteratorString));
-                    AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {2} + \">\" {1} + \"</{0}>\";", element.Name, ClassListIteratorString, AttributeIteratorString));
+                    AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {2} + \">\" {1} + \"</{0}>\";", element.Name.LocalName, ClassListIteratorString, AttributeIteratorString));
                     AppendVariablesString5.AppendLine(string.Format("else"));
                     if (!string.IsNullOrEmpty(AttributeIteratorString)) {
-                        AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {1} + \"></{0}>\";", element.Name, AttributeIteratorString));
+                        AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {1} + \"></{0}>\";", element.Name.LocalName, AttributeIteratorString));
                     } else {
                         AppendVariablesString5.AppendLine("return \"\";");
                     }
-                    AppendVariablesString5.AppendLine("} catch (Exception) { " + string.Format("return \"<{0} \" {1} + \"></{0}>\"", element.Name, AttributeIteratorString) + ";}");
+                    AppendVariablesString5.AppendLine("} catch (Exception) { " + string.Format("return \"<{0} \" {1} + \"></{0}>\"", element.Name.LocalName, AttributeIteratorString) + ";}");
                     AppendVariablesString5.AppendLine("}");
 
                     // In Espresso mode the root constructors record the exception message in
@@ -1284,10 +1288,10 @@ namespace AlraVel {
 
                     ClassInfo.Append(AppendVariablesString4.ToString());
 
-                    // ToString is emitted only with IncludeSerialization. The non-Espresso
-                    // GetObjectData relies on it, so turning serialization off while keeping the
-                    // serializable members changes what "str" contains.
-                    if (IncludeSerialization) {
+                    // In Espresso mode ToString is emitted only with IncludeSerialization. The
+                    // non-Espresso classes are always ISerializable and their GetObjectData writes
+                    // ToString, so there it is always emitted.
+                    if (IncludeSerialization || !EspressoMode) {
                         ClassInfo.Append(AppendVariablesString5.ToString());
                     }
 

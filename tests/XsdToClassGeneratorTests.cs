@@ -13,7 +13,7 @@ namespace AlraVel.Tests {
         private static readonly string OrderXsd = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Order.xsd"));
 
         private const string OrderXml = "<Order Id=\"7\"><OrderDate>2026-12-13</OrderDate><Customer><Name>Ada</Name></Customer>"
-            + "<Note>fragile</Note><Note>urgent</Note>"
+            + "<Note>fragile &amp; dry</Note><Note>urgent</Note>"
             + "<Line><Product>Tea</Product><Quantity>2</Quantity></Line><Line><Product>Cups</Product><Quantity>6</Quantity></Line></Order>";
 
         private const string Schema = "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">{0}</xs:schema>";
@@ -84,7 +84,7 @@ namespace AlraVel.Tests {
 
         [Fact]
         public void CreateCodeFromXmlInEspressoModeWritesATemplateFromTheXPathNode() {
-            string Xml = "<Doc><Order><OrderDate>d</OrderDate><Line><Product>p</Product></Line><Line><Product>q</Product></Line></Order></Doc>";
+            string Xml = "<Doc><Order><OrderDate>d</OrderDate><Tag>a</Tag><Tag>b</Tag><Line><Product>p</Product></Line><Line><Product>q</Product></Line></Order></Doc>";
 
             string Code = Generator.CreateCodeFromXml(Xml, "Doc", true, "The", "//Missing/Order", true, true);
 
@@ -100,6 +100,7 @@ namespace AlraVel.Tests {
             Assert.Contains("$griddetailclass$", Code);
             Assert.Contains("OrderDateXml", Code);
             Assert.Contains("public override string ToString()", Code);
+            Assert.Contains("return \"<Order \"  + \">\" + OrderDateXml + TagModelString ", Code);
 
             string Flat = Generator.CreateCodeFromXml(Xml, "Doc", true, "The", "Order", false, false);
 
@@ -130,12 +131,25 @@ namespace AlraVel.Tests {
             Assert.Equal("7", Order.AttributeId);
             Assert.Equal("2026-12-13", Order.OrderDate);
             Assert.Equal("Ada", Order.Customer.Name);
-            Assert.Equal(new List<string> { "fragile", "urgent" }, Order.NoteList);
+            Assert.Equal(new List<string> { "fragile & dry", "urgent" }, Order.NoteList);
             Assert.Equal("Cups", Order.LineList[1].Product);
             string Written = Order.ToString();
             Assert.StartsWith("<Order  Id=\"7\"><OrderDate><![CDATA[2026-12-13]]></OrderDate><Customer ><Name><![CDATA[Ada]]></Name></Customer>", Written);
-            Assert.Contains("<Note>fragile</Note><Note>urgent</Note>", Written);
+            Assert.Contains("</Customer><Note>fragile &amp; dry</Note><Note>urgent</Note><Line >", Written);
             Assert.EndsWith("<Line ><Product><![CDATA[Tea]]></Product><Quantity><![CDATA[2]]></Quantity></Line><Line ><Product><![CDATA[Cups]]></Product><Quantity><![CDATA[6]]></Quantity></Line></Order>", Written);
+            Assert.Equal(Order.NoteList, ((dynamic)Activator.CreateInstance(Order.GetType(), Written)).NoteList);
+
+            // A default namespace, another namespace, hyphens, dots, a keyword and a name holding "Element".
+            string Doc = "<Doc xmlns=\"http://shop.example/o\" xmlns:u=\"urn:u\"><po-item><po.no>5</po.no></po-item><event>x</event>"
+                + "<DataElement>a</DataElement><DataElement>b</DataElement><u:Code>7</u:Code></Doc>";
+            string DocDll = NewDllPath();
+            Assert.Empty(Generator.BuildClassLibrary(Doc, "Doc", DocDll));
+            dynamic Read = Activator.CreateInstance(Assembly.LoadFrom(DocDll).GetType("DocLibrary.Doc_Class"), Doc);
+            Assert.Equal("5", Read.po_item.pono);
+            Assert.Equal("5", ((dynamic)Activator.CreateInstance(Read.GetType(), Read.ToString())).po_item.pono);
+            Assert.Equal("x", Read.eventVar);
+            Assert.Equal(new List<string> { "a", "b" }, Read.DataElementList);
+            Assert.Equal("7", Read.urnuCode);
         }
 
         [Fact]
