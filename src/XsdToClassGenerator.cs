@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml.Linq;
-using AlraVel;
 using Microsoft.CSharp;
 using System.CodeDom.Compiler;
 using System.Xml;
@@ -286,8 +285,7 @@ namespace AlraVel {
                         if (XmlSampleGenerator.ValidationErrors != null && XmlSampleGenerator.ValidationErrors.Count > 0)
                             throw new Exception(XmlSampleGenerator.ValidationErrors[0]);
 
-                        string strXml = OutputString.ToString();
-                        return strXml;
+                        return OutputString.ToString();
                     }
                 }
                 return Schema;
@@ -403,7 +401,7 @@ namespace AlraVel {
                 if (element.Parent == null)
                     return ".Element(\"" + element.Name + "\")";
                 else
-                    return GetNodeQuery((XElement)element.Parent) + ".Element(\"" + element.Name + "\")";
+                    return GetNodeQuery(element.Parent) + ".Element(\"" + element.Name + "\")";
             } catch (Exception ex) {
                 throw ex;
             }
@@ -836,7 +834,7 @@ namespace AlraVel {
                     // simple child Name "x", the result is <Item
                     // Id="7"><Name><![CDATA[x]]></Name></Item>.
                     AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {2} + \">\" {1} + \"</{0}>\";", element.Name.LocalName, ClassListIteratorString, AttributeIteratorString));
-                    AppendVariablesString5.AppendLine(string.Format("else"));
+                    AppendVariablesString5.AppendLine("else");
                     if (!string.IsNullOrEmpty(AttributeIteratorString)) {
                         AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {1} + \"></{0}>\";", element.Name.LocalName, AttributeIteratorString));
                     } else {
@@ -1239,7 +1237,7 @@ namespace AlraVel {
 
                     AppendVariablesString5.AppendLine(string.Format("if (!String.IsNullOrEmpty(\"\" {0}))", ClassListIteratorString));
                     AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {2} + \">\" {1} + \"</{0}>\";", element.Name.LocalName, ClassListIteratorString, AttributeIteratorString));
-                    AppendVariablesString5.AppendLine(string.Format("else"));
+                    AppendVariablesString5.AppendLine("else");
                     if (!string.IsNullOrEmpty(AttributeIteratorString)) {
                         AppendVariablesString5.AppendLine(string.Format("return \"<{0} \" {1} + \"></{0}>\";", element.Name.LocalName, AttributeIteratorString));
                     } else {
@@ -1251,7 +1249,7 @@ namespace AlraVel {
                     // In Espresso mode the root constructors record the exception message in
                     // ErrorMessage instead of discarding it. Nested classes still swallow
                     // exceptions silently.
-                    if (EspressoMode && FirstConstructor != false) {
+                    if (EspressoMode && FirstConstructor) {
                         AppendVariablesString2.AppendLine("} catch (Exception ex)");
                         AppendVariablesString2.AppendLine("{");
                         AppendVariablesString2.AppendLine("ErrorMessage = ex.Message;");
@@ -1265,7 +1263,7 @@ namespace AlraVel {
 
                     AppendVariablesString3.AppendLine("}");
 
-                    if (EspressoMode && FirstConstructor != false) {
+                    if (EspressoMode && FirstConstructor) {
                         AppendVariablesString4.AppendLine("} catch (Exception ex)");
                         AppendVariablesString4.AppendLine("{");
                         AppendVariablesString4.AppendLine("ErrorMessage = ex.Message;");
@@ -1296,7 +1294,7 @@ namespace AlraVel {
                     }
 
                     if (EspressoMode) {
-                        if (FirstConstructor == true) {
+                        if (FirstConstructor) {
                             // A literal placeholder token is written inside the root class, after
                             // its constructors. It is emitted only in Espresso mode and only for
                             // the root class.
