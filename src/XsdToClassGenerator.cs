@@ -568,10 +568,10 @@ namespace AlraVel {
                     AppendVariablesString4.AppendLine("{");
 
                     ///This part uses Linq to XML
-                    List<XName> attributeUsed = new List<XName>();
+                    List<XName> listNamesUsed = new List<XName>();
                     if (IsAttribute || FirstConstructor) {
                         foreach (XAttribute xAtt in element.Attributes()) {
-                            if (!attributeUsed.Contains(ValidateString(xAtt.Name))) {
+                            if (!listNamesUsed.Contains(ValidateString(xAtt.Name))) {
                                 ClassInfo.AppendLine(string.Format("public String Attribute{0} ", ValidateString(xAtt.Name)) + "{get; set;}");
 
                                 if (xAtt.Name == "FilterType") {
@@ -618,7 +618,7 @@ namespace AlraVel {
                         foreach (XElement xele in element.Elements()) {
                             bool IsList = false;
                             // Elements named SystemInformation are never turned into members.
-                            if (ValidateString(xele.Name) != "SystemInformation" && !(attributeUsed.Contains(ValidateString(xele.Name)))) {
+                            if (ValidateString(xele.Name) != "SystemInformation" && !(listNamesUsed.Contains(ValidateString(xele.Name)))) {
 
                                 //Is This Element a List Element? <-- Significant - checks for inner elements to remove
                                 if (element.Elements(xele.Name).Count() > 1) {
@@ -627,7 +627,7 @@ namespace AlraVel {
                                     // the same name skip the outer test, so each list is generated
                                     // once from its first occurrence. List<XName>.Contains
                                     // receives a string here, which converts implicitly to XName.
-                                    attributeUsed.Add(ValidateString(xele.Name));
+                                    listNamesUsed.Add(ValidateString(xele.Name));
                                 }
 
                                 //Classes
@@ -974,13 +974,13 @@ namespace AlraVel {
                     AppendVariablesString4.AppendLine("{");
 
                     ///This part uses Linq to XML
-                    List<XName> attributeUsed = new List<XName>();
+                    List<XName> listNamesUsed = new List<XName>();
                     if (IsAttribute || FirstConstructor) {
                         foreach (XAttribute xAtt in element.Attributes()) {
                             // This overload compares raw XNames, while the other overload compares
                             // the names after ValidateString. The two can disagree for names that
                             // ValidateString changes, such as names with a dot or a hyphen.
-                            if (!attributeUsed.Contains(xAtt.Name)) {
+                            if (!listNamesUsed.Contains(xAtt.Name)) {
                                 ClassInfo.AppendLine(string.Format("public String Attribute{0} ", ValidateString(xAtt.Name)) + "{get; set;}");
 
                                 if (xAtt.Name == "FilterType") {
@@ -1020,12 +1020,12 @@ namespace AlraVel {
                     if (!IsAttribute) {
                         foreach (XElement xele in element.Elements()) {
                             bool IsList = false;
-                            if (ValidateString(xele.Name) != "SystemInformation" && !(attributeUsed.Contains(xele.Name))) {
+                            if (ValidateString(xele.Name) != "SystemInformation" && !(listNamesUsed.Contains(xele.Name))) {
 
                                 //Is This Element a List Element? <-- Significant - checks for inner elements to remove
                                 if (element.Elements(xele.Name).Count() > 1) {
                                     IsList = true;
-                                    attributeUsed.Add(xele.Name);
+                                    listNamesUsed.Add(xele.Name);
                                 }
 
                                 //Classes
